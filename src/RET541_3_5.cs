@@ -38,7 +38,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// </summary>
 		private static System.Resources.ResourceManager resourceManager = new System.Resources.ResourceManager("RET541_3_5.Dyn_RET541_3_5", System.Reflection.Assembly.GetExecutingAssembly());
 
-		private ObjectTypeWizard.ObjectTypeWizardMain otw;
+		private RET.ObjectTypeWizard.ObjectTypeWizardMain otw;
 		private PCMConfigurationWizard configWizard;
 		/// <summary>
 		/// The initial type RET543 goes with hardware _240 and the default orderNumber further
