@@ -147,14 +147,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 		/// <summary>
 		/// Used to add verbs to the verbmenu in the Navigator.
-		/// This includes verbs for import and the configuration wizard.
+		/// This includes verbs for import, export and the configuration wizard.
 		/// </summary>
 		/// <param name="nso">The NavigatorStructureObject that is selected.</param>
 		/// <returns>A collection of the verbs for the current object.</returns>
 		public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso)
 		{
 			
-			// Other products get only the import verb. PCM600 and PCMFRAME keep the import verb in
+			// Other products get the import and export verbs. PCM600 and PCMFRAME keep the import verb in
 			// the collection but hidden, add the wizard verb, and drop import entirely in the
 			// model structure.
 			PCMVerbCollection pcmVerbCollection=new PCMVerbCollection();
@@ -164,6 +164,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             if (nso.Kernel.ProductID == "PCM600" || nso.Kernel.ProductID == "PCMFRAME")
                 importVerb.Visible = false;
             pcmVerbCollection.Add(importVerb);
+
+            PCMVerb exportVerb=new PCMVerb(resourceManager.GetString("export"));
+            exportVerb.Click+=new PCMVerbEventHandler(export_Click);
+            pcmVerbCollection.Add(exportVerb);
 
             if (nso.Kernel.ProductID == "PCM600" || nso.Kernel.ProductID == "PCMFRAME")
 			{
@@ -408,6 +412,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         }
                         catch { }
                     }
+                    // The change made just above has already updated the order number and the
+                    // hardware number from the enum value.
+                    return;
                 }
                 else
                 {
@@ -453,8 +460,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         ordernumber = ordernumber.Substring(0, 6);
                 }
 
-                // When the text does not name a RETType, the parse throws and IEDType keeps its
-                // previous value.
                 try
                 {
                     IEDType = (RETType)Enum.Parse(typeof(RETType), newPropertyValue.ToString(), true);
@@ -510,6 +515,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 if (!newPropertyValue.ToString().Equals(oldPropertyValue.ToString()))
                 {
                     string tokenValue = "";
+                    // The changes made below rewrite OrderNumber, so the tokens are read from the
+                    // order number as typed, or as restored when it was too long.
+                    string typedOrderNumber = OrderNumber;
                     for (int index = 0; index < 8; index++)
                     {
                         int enumIndex = 1;
@@ -517,7 +525,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         {
                             // If splitting throws, tokenValue still holds the previous token's
                             // text, or "" on the first pass.
-                            tokenValue = splitOrderNumber(OrderNumber, index);
+                            tokenValue = splitOrderNumber(typedOrderNumber, index);
                         }
                         catch (Exception e) { e = null; }
 
