@@ -1594,8 +1594,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             try
             {
                 toolRootDirectory = nso.Kernel.GetObjectTypeDescriptorInstance(GetParentIEDNso(nso).PCMObjectType.Name).GetType().Assembly.Location.ToString();
-                // Cuts at the last backslash, so the location is expected in Windows form.
-                toolRootDirectory = toolRootDirectory.Substring(0, toolRootDirectory.LastIndexOf("\\"));
+                // Cuts at the last separator, a backslash or a slash.
+                toolRootDirectory = toolRootDirectory.Substring(0, toolRootDirectory.LastIndexOfAny(new char[] {'\\', '/'}));
                 returnDir = Path.Combine(toolRootDirectory, "Parameters");
             }
             catch { }

@@ -1,6 +1,7 @@
 // Stand-ins for the IED tool set's SCL file generator and MIMIC (single-line diagram) decoder.
 // The generator writes a small SCL document: the header id, IED name and IED type it is given and
-// one Function entry per function description file, and the diagram source when a decoder is given.
+// one Function entry per function description file (its name and folder), and the diagram source
+// when a decoder is given.
 // The decoder only keeps where its data came from.
 using System.IO;
 using System.Xml;
@@ -50,6 +51,7 @@ namespace SCLFileGenerator
 			{
 				XmlElement function = (XmlElement)ied.AppendChild(doc.CreateElement("Function", Namespace));
 				function.SetAttribute("name", Path.GetFileNameWithoutExtension(file));
+				function.SetAttribute("source", Path.GetFileName(Path.GetDirectoryName(file)));
 			}
 			return doc;
 		}

@@ -157,12 +157,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 				//--------------------------------------------------
 
 				// find the Connectivity Package's root directory for AR.EXE location
-				string pattern = @"\";
+				string pattern = @"\/";
 				char[] separators = pattern.ToCharArray();
 				string[] dirTokens = null;
 
-				// The last two path segments are dropped before "\FI IED Common\AR.EXE" is
-				// appended. For example, "C:\Pkg\RET\Bin" gives "C:\Pkg\FI IED Common\AR.EXE".
+				// The path is split on either separator, and the last two segments are dropped
+				// before "\FI IED Common\AR.EXE" is appended. For example, "C:\Pkg\RET\Bin" gives
+				// "C:\Pkg\FI IED Common\AR.EXE".
 				dirTokens = GetConPackRootDirectory().Split(separators);
 
 				string programPath = "";
@@ -1637,7 +1638,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			System.IO.Directory.CreateDirectory(senderTempFolder);
 
 			// find the Connectivity Package's root directory for AR.EXE location
-			string pattern = @"\";
+			string pattern = @"\/";
 			char[] separators = pattern.ToCharArray();
 			string[] dirTokens = null;
 
