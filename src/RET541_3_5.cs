@@ -2363,13 +2363,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				string resourceFilePath="";
 				// Reads every file in <root>\Parameters\Language Support\<ll>\<standard> as a
 				// .resources file and merges them; the first file holding a key wins. The English
-				// IEC folder is used when the folder is missing. A file that is not a resource
+				// IEC folder, EN\IEC as the parameter readers above name it, is used when the
+				// folder is missing. A file that is not a resource
 				// file aborts the whole call with an exception.
 				resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Parameters"), "Language Support"), tempCultureInfo.Name.Substring(0,2)),tempStandard);
 				if (!System.IO.Directory.Exists(resourceFilePath))
 				{
                     tempStandard = "IEC";
-					resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Parameters"), "Language Support"), "en"),tempStandard);
+					resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Parameters"), "Language Support"), "EN"),tempStandard);
 					new PCMToolException("The language (en) or standard (" + standard + ") is not supported. Returning defaults.");		
 				}
 				try
