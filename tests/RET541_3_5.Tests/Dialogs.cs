@@ -9,7 +9,8 @@ namespace RETTests
 	/// <summary>
 	/// Answers the modal dialogs that the code under test opens, as a person would: a timer on the
 	/// test's thread ticks inside the dialog's loop. Answers are taken in order: a file path for the
-	/// file dialog, or the text of the message box button to click ("OK", "Yes", "No").
+	/// file dialog, the text of the message box button to click ("OK", "Yes", "No"), or "Close" to
+	/// close any other dialog.
 	/// </summary>
 	public sealed class Dialogs : IDisposable
 	{
@@ -19,6 +20,9 @@ namespace RETTests
 
 		/// <summary>The message of each message box answered.</summary>
 		public List<string> Messages { get; } = new List<string>();
+
+		/// <summary>The other dialogs closed.</summary>
+		public List<Form> Closed { get; } = new List<Form>();
 
 		public Dialogs(params string[] answers)
 		{
@@ -50,6 +54,12 @@ namespace RETTests
 				{
 					name.Text = answer;
 					All(form).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+					continue;
+				}
+				if (answer == "Close")
+				{
+					Closed.Add(form);
+					form.Close();
 					continue;
 				}
 				FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
