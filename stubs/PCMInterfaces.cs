@@ -198,5 +198,5 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.PST
 
 namespace DRAVEVIO.PCM.Data.DataTypes
 {
-	public enum ParameterTypeDataInterfaceVersion { V2, V3 }
+	public enum ParameterTypeDataInterfaceVersion { V3 }
 }
