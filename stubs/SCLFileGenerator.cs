@@ -22,7 +22,7 @@ namespace SCLFileGenerator
 {
 	public class SCLFileGenerator
 	{
-		public const string Namespace = "http://www.iec.ch/61850/2003/SCL";
+		private const string Namespace = "http://www.iec.ch/61850/2003/SCL";
 
 		public XmlDocument CreateSCLFile(string[] functionFiles, string[] parameterFiles, string headerID, string iedName, string iedType,
 			string manufacturer, string configVersion, string objectTypeName, bool b1, bool b2, MIMIC.MIMICDecoder sld,

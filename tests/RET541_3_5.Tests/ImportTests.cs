@@ -177,10 +177,11 @@ namespace RETTests
 			foreach (string s in new[] { "b", "c", "a" })
 				view.Items.Add(s);
 			new Import.ListViewSorter(view, new Import.ListViewSorter.Comparer[] { Import.ListViewSorter.CompareStrings });
-			ColumnClickEventArgs click = new ColumnClickEventArgs(0);
-			typeof(ListView).GetMethod("OnColumnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { click });
+			System.Reflection.MethodInfo onColumnClick = typeof(ListView).GetMethod("OnColumnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			Action click = () => onColumnClick.Invoke(view, new object[] { new ColumnClickEventArgs(0) });
+			click();
 			Assert.Equal("abc", string.Concat(view.Items.Cast<ListViewItem>().Select(i => i.Text)));
-			typeof(ListView).GetMethod("OnColumnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { click });
+			click();
 			Assert.Equal("cba", string.Concat(view.Items.Cast<ListViewItem>().Select(i => i.Text)));
 		}
 
