@@ -465,8 +465,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     IEDType = (RETType)Enum.Parse(typeof(RETType), newPropertyValue.ToString(), true);
                 }
                 catch { }
-                // The order number is written before the hardware number is adjusted below.
-                selectedNso.Dso.SetPropertyValue("OrderNumber", ordernumber);
+                // The hardware number is adjusted below before the order number is written, as
+                // the old hardware digits could name the remote variant of the new type (233 with
+                // RET543 reads as RET543R). A hardware change writes this order number with its
+                // own digits.
+                OrderNumber = ordernumber;
                 try
                 {
                     // Each type owns three hardware numbers: RET541 230–232, RET541R 233–235,
@@ -495,6 +498,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         selectedNso.Dso.SetPropertyValue("HardwareNumber", HardwareNumberEnum._250);
                 }
                 catch { }
+                selectedNso.Dso.SetPropertyValue("OrderNumber", OrderNumber);
 
             }
             else if (propertyName.ToUpper().Equals("ORDERNUMBER"))

@@ -68,9 +68,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			openDlg.RestoreDirectory = true;
 			openDlg.FilterIndex = 0;
 			openDlg.DefaultExt = "ar";
-			// The dialog is a field reused across calls, so the previous selection is cleared. In
-			// FBs mode this empty name also skips the parameter value import at the end.
+			// The dialog and the archive paths are fields reused across calls, so the previous
+			// selection is cleared. In FBs mode this empty name also skips the parameter value
+			// import at the end.
 			openDlg.FileName = "";
+			arFilePath = "";
+			arEXEPath = "";
 
 			protocolName = GetProtocol(nso);
 
@@ -650,9 +653,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			SCLFileGenerator.SCLFileGenerator gen = new SCLFileGenerator.SCLFileGenerator();
 			try
 			{
-				// These fields are set only when an AR file was selected. The archive is copied
-				// again so the MIMIC decoder can read it, and a decoder failure falls back to
-				// generating without it.
+				// These fields are set only when an AR file was selected in this import. The
+				// archive is copied again so the MIMIC decoder can read it, and a decoder failure
+				// falls back to generating without it.
 				if (arFilePath != "" && arEXEPath != "" && tempFolder != "")
 				{
 					// remove temp folder to delete all temp files

@@ -65,6 +65,11 @@ namespace RETTests
 			Assert.Equal("RET543AC243AAAA", Get(host, "OrderNumber"));
 			Set(host, "HardwareNumber", RET541_3_5.HardwareNumberEnum._244);
 			Assert.Equal(RET541_3_5.RETType.RET543R, Get(host, "IEDType"));
+			// The remote hardware 233 of RET541R is not read as RET543R on the way to RET543.
+			Set(host, "IEDType", RET541_3_5.RETType.RET541R);
+			Set(host, "IEDType", RET541_3_5.RETType.RET543);
+			Assert.Equal(RET541_3_5.HardwareNumberEnum._240, Get(host, "HardwareNumber"));
+			Assert.Equal("RET543AC240AAAA", Get(host, "OrderNumber"));
 		}
 
 		[Fact]

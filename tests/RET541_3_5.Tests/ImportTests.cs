@@ -188,14 +188,17 @@ namespace RETTests
 		[Fact]
 		public void WizardImportGeneratesTheCidFromTheBlockNames()
 		{
-			Host host = Host.Create("PCM600");
+			Host host = Host.Create("COM_610");
+			// An earlier archive import on the same object type is not used by the wizard's import.
+			using (new Dialogs(Ar("tr7", "RET543", "")))
+				Verb(host, "Import...", host.Ied);
 			string mimic = Path.Combine(dir, "tr7.mmc");
 			File.WriteAllText(mimic, "diagram");
 			host.ObjectType.ImportConfigurationFromWizard(host.Ied, new[] { "MECU1A_1", "DIFF6T_1", "MECU3A_1" }, mimic);
 			XmlDocument cid = GeneratedCid(host);
 			Assert.Equal(new[] { "DIFF6T_1", "MECU3A_1", "SYSTEM_1" }, Functions(cid, "Spa"));
 			Assert.Equal(mimic, cid.GetElementsByTagName("Private")[0].InnerText);
-			Assert.Equal("RET543", host.SCLImport.Imports.Single()[1]);
+			Assert.Equal("RET543", host.SCLImport.Imports.Last()[1]);
 		}
 
 		[Fact]
