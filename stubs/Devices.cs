@@ -8,7 +8,7 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
 
 namespace Crownwood.DotNetMagic.Controls
 {
-	public enum Status { Default, Yes, No }
+	public enum Status { No }
 }
 
 namespace ParameterDispatcher

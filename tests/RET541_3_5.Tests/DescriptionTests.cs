@@ -19,7 +19,9 @@ namespace RETTests
 		private readonly Host host = Host.Create("PCM600");
 
 		/// <summary>An LN below the IED with its function ID and revision in the given table (null: the default one).</summary>
-		private PCMNavigatorStructureObject Ln(string functionID, string table = null)
+		private PCMNavigatorStructureObject Ln(string functionID, string table = null) { return Ln(host, functionID, table); }
+
+		internal static PCMNavigatorStructureObject Ln(Host host, string functionID, string table = null)
 		{
 			PCMNavigatorStructure configuration = (PCMNavigatorStructure)host.Kernel.Navigator.GetStructure(DataStructureType.Configuration);
 			PCMNavigatorStructureObject ln = configuration.CreateObject(host.Ied, new PlainObjectType("LN", DataStructureObjectType.LN), functionID + " node");

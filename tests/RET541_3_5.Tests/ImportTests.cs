@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Kernel;
 using DRAVEVIO.PCM.ObjectTypes.FI;
@@ -66,10 +65,7 @@ namespace RETTests
 		/// <summary>An LN below the IED whose parameters the data server holds, as read by GetParameters.</summary>
 		private static IParameter[] LnWithParameters(Host host, string functionID)
 		{
-			PCMNavigatorStructure configuration = (PCMNavigatorStructure)host.Kernel.Navigator.GetStructure(DataStructureType.Configuration);
-			PCMNavigatorStructureObject ln = configuration.CreateObject(host.Ied, new PlainObjectType("LN", DataStructureObjectType.LN), functionID);
-			ln.Dso.CreatePropertySpec(new PropertySpec("FunctionID", typeof(string)), null, functionID);
-			ln.Dso.CreatePropertySpec(new PropertySpec("FunctionRevision", typeof(string)), null, "1");
+			PCMNavigatorStructureObject ln = DescriptionTests.Ln(host, functionID);
 			IParameter[] parameters = host.ObjectType.GetParameters(ln).Select(p => (IParameter)new Parameter(p)).ToArray();
 			host.ParameterDataServer.SetParameters(ln, parameters);
 			return parameters;
