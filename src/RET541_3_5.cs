@@ -527,11 +527,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         int enumIndex = 1;
                         try
                         {
-                            // If splitting throws, tokenValue still holds the previous token's
-                            // text, or "" on the first pass.
+                            // If splitting throws, the token is empty and reads as unknown, as on
+                            // the first pass.
                             tokenValue = splitOrderNumber(typedOrderNumber, index);
                         }
-                        catch (Exception e) { e = null; }
+                        catch (Exception e) { e = null; tokenValue = ""; }
 
 
                         switch (index)
@@ -672,7 +672,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             case 4:
                                 //auxiliary voltage
                                 enumIndex = getAlphabetEnumIndex(tokenValue);
-                                if (enumIndex < 0 && !tokenValue.Equals("X"))
+                                if (!Enum.IsDefined(typeof(AuxilaryVoltageEnum), enumIndex) && !tokenValue.Equals("X"))
                                 {
                                     try
                                     {
@@ -694,7 +694,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             case 6:
                                 //sensor
                                 enumIndex = getAlphabetEnumIndex(tokenValue);
-                                if (enumIndex < 0 && !tokenValue.Equals("X"))
+                                if (!Enum.IsDefined(typeof(SensorSupportEnum), enumIndex) && !tokenValue.Equals("X"))
                                 {
                                     try
                                     {
@@ -711,7 +711,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             case 7:
                                 //display
                                 enumIndex = getAlphabetEnumIndex(tokenValue);
-                                if (enumIndex < 0 && !tokenValue.Equals("X"))
+                                if (!Enum.IsDefined(typeof(DisplaySupportEnum), enumIndex) && !tokenValue.Equals("X"))
                                 {
                                     try
                                     {
@@ -1007,8 +1007,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
         /// <summary>
         /// Maps a three-digit hardware number to its HardwareNumberEnum value by subtracting 229,
-        /// e.g. "240" gives 11 (_240) and "252" gives 23 (_252). Non-numeric input, including the
-        /// "XXX" placeholder, gives -1 because the parse exception is swallowed.
+        /// e.g. "240" gives 11 (_240) and "252" gives 23 (_252). A number that is not listed gives
+        /// -1, and so does non-numeric input, including the "XXX" placeholder, because the parse
+        /// exception is swallowed.
         /// </summary>
         private int getHardwareEnumIndex(string searchItem)
         {
@@ -1017,7 +1018,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             try
             {
                 tmp = int.Parse(searchItem);
-                index = tmp - 229;
+                if (Enum.IsDefined(typeof(HardwareNumberEnum), tmp - 229))
+                    index = tmp - 229;
             }
             catch (Exception ex)
             {
@@ -1146,7 +1148,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     // gets an 'R' suffix only when the hardware digits at 8–10 are one of the
                     // listed values.
                     testtype = ordernumber.Substring(8, 3);
-                    if (testtype == "223" || testtype == "224" || testtype == "225" || testtype == "233" || testtype == "234" || testtype == "235")
+                    if (testtype == "243" || testtype == "244" || testtype == "245" || testtype == "233" || testtype == "234" || testtype == "235")
                         res = ordernumber.Substring(0, 6) + "R";
                     else
                         res = ordernumber.Substring(0, 6);
@@ -1762,15 +1764,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         new PCMToolException(resourceManager.GetString("invalidPath") + e.Message);
                     }
                     ArrayList btds = new ArrayList();
-                    while (XMLDoc.Read())
+                    try
                     {
-                        // Matches the literal prefix commonSA, not the namespace URI; end tags are
-                        // skipped. ReadInnerXml moves the reader past the element.
-                        if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
-                            btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm));
+                        while (XMLDoc.Read())
+                        {
+                            // Matches the literal prefix commonSA, not the namespace URI; end tags are
+                            // skipped. ReadInnerXml moves the reader past the element.
+                            if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
+                                btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm));
+                        }
+                    }
+                    finally
+                    {
+                        XMLDoc.Close();
                     }
                     rm = null;
-                    XMLDoc.Close();
                     // Each entry pairs the cases attribute with the element's inner XML and the
                     // file-based resource manager.
                     return (IParameterTypeData[])btds.ToArray(typeof(IParameterTypeData));
@@ -1844,9 +1852,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     }
                 }
                 else
+                {
+                    // A missing XML or resource file is reported and yields null.
                     new PCMToolException(resourceManager.GetString("invalidPath"));
-                // When a file was missing, the error has been reported, yet the menu is still
-                // built from the empty document with no resource manager.
+                    return null;
+                }
                 MenuBuilder builder = new MenuBuilder();
                 IParameterMenu menu = builder.GetMenu(xmlDoc, rm);
                 // An empty caption is replaced by the node's caption; a null caption stays null.
@@ -2205,13 +2215,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         new PCMToolException(resourceManager.GetString("invalidPath") + e.Message);
                     }
 
-                    while (XMLDoc.Read())
+                    try
                     {
-                        if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
-                            btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm));
+                        while (XMLDoc.Read())
+                        {
+                            if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
+                                btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm));
+                        }
+                    }
+                    finally
+                    {
+                        XMLDoc.Close();
                     }
                     rm = null;
-                    XMLDoc.Close();
                     return (IParameterTypeData[])btds.ToArray(typeof(IParameterTypeData));
                 }
                 else
@@ -2389,6 +2405,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             if (!(resourceTable.Contains(en.Key)))
                                 resourceTable.Add(en.Key, en.Value);
                         }
+                        resourceReader.Close();
                     }
 				}
 				catch(Exception e)
@@ -2675,11 +2692,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     {
                         new PCMToolException(resourceManager.GetString("invalidPath") + e.Message);
                     }
-                    while (XMLDoc.Read())
-                        if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
-                            btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm, nso));
+                    try
+                    {
+                        while (XMLDoc.Read())
+                            if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
+                                btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm, nso));
+                    }
+                    finally
+                    {
+                        XMLDoc.Close();
+                    }
                     rm = null;
-                    XMLDoc.Close();
                     return (IParameterTypeData[])btds.ToArray(typeof(IParameterTypeData));
                 }
                 else

@@ -125,6 +125,18 @@ namespace RETTests
 			Assert.Equal(RET541_3_5.AuxilaryVoltageEnum.C, Get(host, "AuxiliarVoltage"));
 			Assert.Equal(RET541_3_5.SensorSupportEnum.A, Get(host, "SensorSupport"));
 			Assert.Equal(RET541_3_5.DisplaySupportEnum.B, Get(host, "DisplaySupport"));
+
+			// Unlisted values, and the fields past the end of a short order number, leave theirs too.
+			Set(host, "OrderNumber", "RET543AC239DABC");
+			Assert.Equal(RET541_3_5.FunctionalityLevelEnum.C, Get(host, "FunctionalityLevel"));
+			Assert.Equal(RET541_3_5.HardwareNumberEnum._240, Get(host, "HardwareNumber"));
+			Assert.Equal(RET541_3_5.AuxilaryVoltageEnum.C, Get(host, "AuxiliarVoltage"));
+			Assert.Equal(RET541_3_5.SensorSupportEnum.A, Get(host, "SensorSupport"));
+			Assert.Equal(RET541_3_5.DisplaySupportEnum.B, Get(host, "DisplaySupport"));
+			Set(host, "OrderNumber", "RET543AB24");
+			Assert.Equal(RET541_3_5.FunctionalityLevelEnum.B, Get(host, "FunctionalityLevel"));
+			Assert.Equal(RET541_3_5.AuxilaryVoltageEnum.C, Get(host, "AuxiliarVoltage"));
+			Assert.Equal(RET541_3_5.SensorSupportEnum.A, Get(host, "SensorSupport"));
 		}
 
 		[Fact]
