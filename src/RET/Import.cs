@@ -719,8 +719,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 							nso.Caption, iedType, "", "", nso.PCMObjectType.Name, false, false, SCL_VERSION, 
 							GetSupportedSCLShemaVersion());
 					}
+					finally
+					{
+						mimicStream.Close();
+					}
 					sldSource = null;
-					mimicStream.Close();
 					mimicStream = null;
 				}
 				else
@@ -970,10 +973,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 				bool found = false;
 
 				// The SCL type is matched case-insensitively against the RETType names. An unknown
-				// type leaves IEDType unchanged and only logs a warning.
+				// or missing type leaves IEDType unchanged and only logs a warning.
 				foreach (string enumName in Enum.GetNames(typeof(RET541_3_5.RETType)))
 				{
-					if (enumName.ToUpper().Equals(iedtypeFromScl.ToString().ToUpper()))
+					if (enumName.ToUpper().Equals(Convert.ToString(iedtypeFromScl).ToUpper()))
 					{
 						iedtype = Enum.Parse(typeof(RET541_3_5.RETType), enumName, true);
 						found = true;
@@ -1422,7 +1425,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			string arFile, IPCMNavigatorStructureObject nso)
 		{
 			ArrayList arFilesTable = new ArrayList();
-			int valueFileOffset = 0;
+			int valueFileOffset = -1;
 			int valueFileLength = 0;
 
 			// unzip and hold temp folder
@@ -1453,7 +1456,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			}
 
 			// check if parameters found
-			if (valueFileOffset == 0)
+			if (valueFileOffset < 0)
 			{
 				return;
 			}
@@ -1588,6 +1591,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 					try
 					{
                         parameterName = p.TypeData.NativeName;
+						parameterValue = "";
 
                         // check if IED has this parameter
 						parameterValue = arParameterValues[parameterName].ToString();
@@ -1919,8 +1923,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 				this.index = index;
 				list.Sorting = SortOrder.None;
 				// Resetting to None first makes the ListView sort again when only the column
-				// changes.
+				// changes. None drops the item sorter in the details view, so it is set again.
 				list.Sorting = asc ? SortOrder.Ascending : SortOrder.Descending;
+				list.ListViewItemSorter = this;
 			}
 
 			int IComparer.Compare(object x, object y)
