@@ -531,7 +531,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             // the first pass.
                             tokenValue = splitOrderNumber(typedOrderNumber, index);
                         }
-                        catch (Exception e) { e = null; tokenValue = ""; }
+                        catch { tokenValue = ""; }
 
 
                         switch (index)
@@ -1021,10 +1021,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 if (Enum.IsDefined(typeof(HardwareNumberEnum), tmp - 229))
                     index = tmp - 229;
             }
-            catch (Exception ex)
-            {
-                ex = null;
-            }
+            catch { }
 
             return index;
         }
@@ -1599,7 +1596,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             string returnDir = "";
             try
             {
-                toolRootDirectory = nso.Kernel.GetObjectTypeDescriptorInstance(GetParentIEDNso(nso).PCMObjectType.Name).GetType().Assembly.Location.ToString();
+                toolRootDirectory = nso.Kernel.GetObjectTypeDescriptorInstance(GetParentIEDNso(nso).PCMObjectType.Name).GetType().Assembly.Location;
                 // Cuts at the last separator, a backslash or a slash.
                 toolRootDirectory = toolRootDirectory.Substring(0, toolRootDirectory.LastIndexOfAny(new char[] {'\\', '/'}));
                 returnDir = Path.Combine(toolRootDirectory, "Parameters");
@@ -1746,7 +1743,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 if (!File.Exists(Path.Combine(resPath, functionID + "_" + functionRevision + ".resources")))
                 {
                     new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + GetLanguage() + ". " + resourceManager.GetString("defaulting"), Category.DevelopmentNotification, "", nso.Caption);
-                    resPath = resPath = Path.Combine(resPath, "IEC");
+                    resPath = Path.Combine(resPath, "IEC");
                 }
 
                 if (File.Exists(xmlPath) && File.Exists(Path.Combine(resPath, functionID + "_" + functionRevision + ".resources")))
@@ -1835,7 +1832,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 if (!File.Exists(Path.Combine(resPath, functionID + "_" + functionRevision + ".resources")))
                 {
                     new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + GetLanguage() + ". " + resourceManager.GetString("defaulting"), Category.DevelopmentNotification, "", nso.Caption);
-                    resPath = resPath = Path.Combine(resPath, "IEC");
+                    resPath = Path.Combine(resPath, "IEC");
                 }
                 if (File.Exists(xmlPath) && File.Exists(Path.Combine(resPath, functionID + "_" + functionRevision + ".resources")))
                 {
@@ -2181,7 +2178,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             if (nso.Dso.DataStructureObjectType == DataStructureObjectType.LN)
             {
                 bool functionPropertyAccessible = true;
-                functionPropertyAccessible = true;
                 try
                 {
                     if (nso.Dso.HasProperty("FunctionID"))
@@ -2200,7 +2196,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     resourceFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support"), "EN");
                 resourceFileDirectory = Path.Combine(resourceFileDirectory, GetStandard());
                 if (!Directory.Exists(resourceFileDirectory))
-                    resourceFileDirectory = resourceFileDirectory = Path.Combine(resourceFileDirectory, "IEC");
+                    resourceFileDirectory = Path.Combine(resourceFileDirectory, "IEC");
 
                 if (functionPropertyAccessible && File.Exists(xmlPath) && File.Exists(Path.Combine(resourceFileDirectory, functionID + "_" + functionRevision + ".resources")))
                 {
@@ -2263,7 +2259,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		{
 			string appRoot="";
 			Hashtable resourceTable=new Hashtable();
-			CultureInfo tempCultureInfo=culture;
             string tempStandard = standard;
 			appRoot = GetConPackRootDirectory();
 			if (appRoot!="")
@@ -2272,8 +2267,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				// The file is <root>\Communication\Language
 				// Support\<ll>\<standard>\<ll>_<standard>.txt; e.g. de-DE with IEC gives
 				// de\IEC\de_IEC.txt.
-				resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Communication"), "Language Support"), tempCultureInfo.Name.Substring(0,2)),tempStandard);
-				resourceFilePath=System.IO.Path.Combine(resourceFilePath, tempCultureInfo.Name.Substring(0,2)+"_"+tempStandard+".txt");
+				resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Communication"), "Language Support"), culture.Name.Substring(0,2)),tempStandard);
+				resourceFilePath=System.IO.Path.Combine(resourceFilePath, culture.Name.Substring(0,2)+"_"+tempStandard+".txt");
 				// If that file is absent, the English IEC file is used and the fallback is
 				// reported without throwing.
 				if (!System.IO.File.Exists(resourceFilePath))
@@ -2285,9 +2280,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				}
 
 		
-				string[] splitstr2=null;
-				string delim2 = "=";
-				char[] splitarr2 = delim2.ToCharArray();
+				string[] pieces=null;
 				string temp="";
 
 				try
@@ -2304,23 +2297,23 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 								// Lines have the form ID=Text. Lines without '=' are skipped.
 								// Further '=' belong to the text, so "A=B=C" gives key "A" and
 								// value "B=C". The first occurrence of an ID wins.
-								splitstr2=sLine.Split(splitarr2);
+								pieces=sLine.Split('=');
 
-								if(splitstr2.Length==2)
+								if(pieces.Length==2)
 								{
-									if(!(resourceTable.Contains(splitstr2[0])))
-										resourceTable.Add(splitstr2[0],splitstr2[1]);
+									if(!(resourceTable.Contains(pieces[0])))
+										resourceTable.Add(pieces[0],pieces[1]);
 								}
-								else if(splitstr2.Length>2)
+								else if(pieces.Length>2)
 								{
-									temp=splitstr2[1];
+									temp=pieces[1];
 
-									for(int i=2;i<splitstr2.Length;i++)
+									for(int i=2;i<pieces.Length;i++)
 									{
-										temp=temp+"="+splitstr2[i];
+										temp=temp+"="+pieces[i];
 									}
-									if(!(resourceTable.Contains(splitstr2[0])))
-										resourceTable.Add(splitstr2[0],temp);
+									if(!(resourceTable.Contains(pieces[0])))
+										resourceTable.Add(pieces[0],temp);
 								}
 							}
 						}
@@ -2375,7 +2368,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		{
 			string appRoot="";
 			Hashtable resourceTable=new Hashtable();
-			CultureInfo tempCultureInfo=culture;
             string tempStandard = standard;
 			appRoot = GetConPackRootDirectory();
 			if (appRoot!="")
@@ -2386,7 +2378,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				// IEC folder, EN\IEC as the parameter readers above name it, is used when the
 				// folder is missing. A file that is not a resource
 				// file aborts the whole call with an exception.
-				resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Parameters"), "Language Support"), tempCultureInfo.Name.Substring(0,2)),tempStandard);
+				resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Parameters"), "Language Support"), culture.Name.Substring(0,2)),tempStandard);
 				if (!System.IO.Directory.Exists(resourceFilePath))
 				{
                     tempStandard = "IEC";
@@ -2461,10 +2453,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				resourceFilePath=System.IO.Path.Combine(System.IO.Path.Combine(appRoot, "Parameters"), "Language Support");
 				if (System.IO.Directory.Exists(resourceFilePath))
 				{
-					string delim="\\";
-					char trim=System.IO.Path.DirectorySeparatorChar;
-                    delim = trim.ToString();
-					char[] splitter=delim.ToCharArray();
+					char[] splitter={System.IO.Path.DirectorySeparatorChar};
 					string[] splitelement=null;
 
 					try
@@ -2516,7 +2505,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             if (nso.Dso.DataStructureObjectType == DataStructureObjectType.LN)
             {
                 bool functionPropertyAccessible = true;
-                functionPropertyAccessible = true;
                 try
                 {
                     if (nso.Dso.HasProperty("FunctionID", "DRAVEVIOParameterDataPropertyTable"))
@@ -2536,7 +2524,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     paramResDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support"), "EN");
                 paramResDir = Path.Combine(paramResDir, GetStandard());
                 if (!File.Exists(Path.Combine(paramResDir, functionID + "_" + functionRevision + ".resources")))
-                    paramResDir = paramResDir = Path.Combine(paramResDir, "IEC");
+                    paramResDir = Path.Combine(paramResDir, "IEC");
 
                 // Missing files or an unreadable ID give null here, with no report.
                 if (functionPropertyAccessible && File.Exists(xmlPath) && File.Exists(Path.Combine(paramResDir, functionID + "_" + functionRevision + ".resources")))
@@ -2586,7 +2574,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             if (nso.Dso.DataStructureObjectType == DataStructureObjectType.LN)
             {
                 bool functionPropertyAccessible = true;
-                functionPropertyAccessible = true;
                 try
                 {
                     if (nso.Dso.HasProperty("FunctionID", "DRAVEVIOParameterDataPropertyTable"))
@@ -2606,7 +2593,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     paramResDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support"), "EN");
                 paramResDir = Path.Combine(paramResDir, GetStandard());
                 if (!File.Exists(Path.Combine(paramResDir, functionID + "_" + functionRevision + ".resources")))
-                    paramResDir = paramResDir = Path.Combine(paramResDir, "IEC");
+                    paramResDir = Path.Combine(paramResDir, "IEC");
 
                 if (functionPropertyAccessible && File.Exists(xmlPath) && File.Exists(Path.Combine(paramResDir, functionID + "_" + functionRevision + ".resources")))
                 {
@@ -2659,7 +2646,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             if (nso.Dso.DataStructureObjectType == DataStructureObjectType.LN)
             {
                 bool functionPropertyAccessible = true;
-                functionPropertyAccessible = true;
                 try
                 {
                     if (nso.Dso.HasProperty("FunctionID", "DRAVEVIOParameterDataPropertyTable"))
@@ -2678,7 +2664,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     paramResDir = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), "Language Support"), "EN");
                 paramResDir = Path.Combine(paramResDir, GetStandard());
                 if (!File.Exists(Path.Combine(paramResDir, functionID + "_" + functionRevision + ".resources")))
-                    paramResDir = paramResDir = Path.Combine(paramResDir, "IEC");
+                    paramResDir = Path.Combine(paramResDir, "IEC");
 
                 if (functionPropertyAccessible && File.Exists(xmlPath) && File.Exists(Path.Combine(paramResDir, functionID + "_" + functionRevision + ".resources")))
                 {
