@@ -988,19 +988,18 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
               */
         private int getTypeEnumIndex(string searchItem)
         {
-            // Returns the RETType value for an exact type name, or -1. The numbers must stay equal
-            // to the RETType members because PropertyChange casts the result directly.
+            // Returns the RETType value for an exact type name, or -1; PropertyChange casts it back.
             int index = -1;
             if (searchItem.Equals("RET541"))
-                index = 1;
+                index = (int)RETType.RET541;
             else if (searchItem.Equals("RET541R"))
-                index = 2;
+                index = (int)RETType.RET541R;
             else if (searchItem.Equals("RET543"))
-                index = 3;
+                index = (int)RETType.RET543;
             else if (searchItem.Equals("RET543R"))
-                index = 4;
+                index = (int)RETType.RET543R;
             else if (searchItem.Equals("RET545"))
-                index = 5;
+                index = (int)RETType.RET545;
 
             return index;
         }
@@ -1051,11 +1050,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         {
             int index = -1;
             if (searchItem.Equals("C"))
-                index = 1;
+                index = (int)FunctionalityLevelEnum.C;
             else if (searchItem.Equals("B"))
-                index = 2;
+                index = (int)FunctionalityLevelEnum.B;
             else if (searchItem.Equals("M"))
-                index = 3;
+                index = (int)FunctionalityLevelEnum.M;
             return index;
         }
 
@@ -1426,9 +1425,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         [Flags()]
         public enum RETType
         {
-            /// <summary>
-            /// getTypeEnumIndex returns these same numbers, so renumbering needs both changed.
-            /// </summary>
             RET541 = 1,
             RET541R = 2,
             RET543 = 3,
@@ -1485,9 +1481,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         /// </summary>
         public enum FunctionalityLevelEnum
         {
-            /// <summary>
-            /// The values must match getFunctionalityEnumIndex.
-            /// </summary>
             C = 1,
             B = 2,
             M = 3
