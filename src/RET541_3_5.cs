@@ -57,7 +57,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// Stays true until Initialize sees PCM600 or PCMFRAME, or until
 		/// InitializePropertyAttributes runs.
 		/// </summary>
-		private bool depracated = true;
+		private bool deprecated = true;
 		private PropertyDescriptorCollection properties = null;
 
 		#region IPCMObjectType
@@ -78,7 +78,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 			// true, and PropertyChange checks it before adjusting revision visibility.
 			kernel = ker;
 			if (ker.ProductID == "PCM600" || ker.ProductID == "PCMFRAME")
-				depracated = false;
+				deprecated = false;
 		}
 		#endregion
 
@@ -421,7 +421,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     // This runs only in deprecated mode under COM_610 or CET_SPAZC40X. It shows
                     // the Revision<type> property whose suffix equals the new type and hides the
                     // others. "RevisionRET543" minus its first 8 characters is "RET543".
-                    if (depracated)
+                    if (deprecated)
                     {
                         if (kernel.ProductID == "COM_610" || kernel.ProductID == "CET_SPAZC40X")
                         {
@@ -952,12 +952,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             int index = 0;
             // current is copied by index into the 15-character template, so it can hold at most 15
             // characters. A shorter current leaves the tail positions as 'X'.
-            foreach (char dr in current)
+            foreach (char character in current)
             {
                 // A field character that is itself 'X' also takes current's character, so an 'X'
                 // in the new field keeps the existing code at that position.
                 if (splitEmpty[index] == 'X')
-                    splitEmpty[index] = dr;
+                    splitEmpty[index] = character;
                 index++;
             }
             return new String(splitEmpty);
@@ -1698,7 +1698,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// <returns>Array of ParameterTypeData representing the parameters.</returns>
 		public IParameterTypeData[] GetParameters(IPCMNavigatorStructureObject nso)
 		{
-            XmlTextReader XMLDoc = null;
+            XmlTextReader xmlReader = null;
             ResourceManager rm = null;
             string functionID = "";
             string functionRevision = "";
@@ -1743,10 +1743,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 {
                     try
                     {
-                        XMLDoc = new XmlTextReader(xmlPath);
+                        xmlReader = new XmlTextReader(xmlPath);
                         // With no XmlResolver, external DTDs and entities referenced by the file
                         // are not loaded.
-                        XMLDoc.XmlResolver = null;
+                        xmlReader.XmlResolver = null;
                         rm = ResourceManager.CreateFileBasedResourceManager(functionID + "_" + functionRevision, resPath, null);
                     }
                     catch (Exception e)
@@ -1756,17 +1756,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     ArrayList btds = new ArrayList();
                     try
                     {
-                        while (XMLDoc.Read())
+                        while (xmlReader.Read())
                         {
                             // Matches the literal prefix commonSA, not the namespace URI; end tags are
                             // skipped. ReadInnerXml moves the reader past the element.
-                            if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
-                                btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm));
+                            if (xmlReader.Prefix.Equals("commonSA") && xmlReader.LocalName.Equals("Parameter") && xmlReader.NodeType != System.Xml.XmlNodeType.EndElement)
+                                btds.Add(new ParameterData(xmlReader.GetAttribute("cases"), xmlReader.ReadInnerXml(), rm));
                         }
                     }
                     finally
                     {
-                        XMLDoc.Close();
+                        xmlReader.Close();
                     }
                     rm = null;
                     // Each entry pairs the cases attribute with the element's inner XML and the
@@ -2068,9 +2068,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// <param name="objectType">The nso isntance.</param>
 		public void InitializePropertyAttributes(IDataStructureObject dso, IPCMObjectType objectType)
 		{
-			// Clears depracated for this instance, so PropertyChange no longer adjusts revision
+			// Clears deprecated for this instance, so PropertyChange no longer adjusts revision
 			// visibility afterwards. Visibility is set here once, from the stored type.
-			depracated=false;
+			deprecated=false;
 			if (dso.HasProperty("IEDType"))
 			{
 				string type=dso.GetPropertyValue("IEDType").ToString().ToUpper();
@@ -2157,7 +2157,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// <returns>Array of ParameterTypeData representing the parameters.</returns>		
 		public IParameterTypeData[] GetParametersForLNs(IPCMNavigatorStructureObject nso, out string resourceFileDirectory)
 		{
-            XmlTextReader XMLDoc = null;
+            XmlTextReader xmlReader = null;
             ResourceManager rm = null;
 
             ArrayList btds = new ArrayList();
@@ -2195,8 +2195,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 {
                     try
                     {
-                        XMLDoc = new XmlTextReader(xmlPath);
-                        XMLDoc.XmlResolver = null;
+                        xmlReader = new XmlTextReader(xmlPath);
+                        xmlReader.XmlResolver = null;
                         rm = ResourceManager.CreateFileBasedResourceManager(functionID + "_" + functionRevision, resourceFileDirectory, null);
                     }
                     catch (Exception e)
@@ -2206,15 +2206,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                     try
                     {
-                        while (XMLDoc.Read())
+                        while (xmlReader.Read())
                         {
-                            if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
-                                btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm));
+                            if (xmlReader.Prefix.Equals("commonSA") && xmlReader.LocalName.Equals("Parameter") && xmlReader.NodeType != System.Xml.XmlNodeType.EndElement)
+                                btds.Add(new ParameterData(xmlReader.GetAttribute("cases"), xmlReader.ReadInnerXml(), rm));
                         }
                     }
                     finally
                     {
-                        XMLDoc.Close();
+                        xmlReader.Close();
                     }
                     rm = null;
                     return (IParameterTypeData[])btds.ToArray(typeof(IParameterTypeData));
@@ -2627,7 +2627,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		public IParameterTypeData[] GetLanguageMappedParametersForLNs(IPCMNavigatorStructureObject nso, out string paramResDir)
 		{
             ArrayList btds = new ArrayList();
-            XmlTextReader XMLDoc = null;
+            XmlTextReader xmlReader = null;
             ResourceManager rm = null;
             string functionID = "";
             string functionRevision = "";
@@ -2663,8 +2663,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 {
                     try
                     {
-                        XMLDoc = new XmlTextReader(xmlPath);
-                        XMLDoc.XmlResolver = null;
+                        xmlReader = new XmlTextReader(xmlPath);
+                        xmlReader.XmlResolver = null;
                         rm = ResourceManager.CreateFileBasedResourceManager(functionID + "_" + functionRevision, paramResDir, null);
                     }
                     catch (Exception e)
@@ -2673,13 +2673,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     }
                     try
                     {
-                        while (XMLDoc.Read())
-                            if (XMLDoc.Prefix.Equals("commonSA") && XMLDoc.LocalName.Equals("Parameter") && XMLDoc.NodeType != System.Xml.XmlNodeType.EndElement)
-                                btds.Add(new ParameterData(XMLDoc.GetAttribute("cases"), XMLDoc.ReadInnerXml(), rm, nso));
+                        while (xmlReader.Read())
+                            if (xmlReader.Prefix.Equals("commonSA") && xmlReader.LocalName.Equals("Parameter") && xmlReader.NodeType != System.Xml.XmlNodeType.EndElement)
+                                btds.Add(new ParameterData(xmlReader.GetAttribute("cases"), xmlReader.ReadInnerXml(), rm, nso));
                     }
                     finally
                     {
-                        XMLDoc.Close();
+                        xmlReader.Close();
                     }
                     rm = null;
                     return (IParameterTypeData[])btds.ToArray(typeof(IParameterTypeData));

@@ -523,7 +523,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			string invalidCommFuncs = "";
 			string invalidParamFuncs = "";
 			string faultyFunctions = "";
-			string unknownFunctions = "";
 
 			ArrayList cfuncs = new ArrayList();
 			ArrayList pfuncs = new ArrayList();
@@ -648,7 +647,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			string[] pfuncarray = (string[])pfuncs.ToArray(typeof(string));
 
 			XmlDocument sclFile = null;
-			string checkConfigFile = "";
+			string cidFolder = "";
 
 			SCLFileGenerator.SCLFileGenerator gen = new SCLFileGenerator.SCLFileGenerator();
 			try
@@ -687,14 +686,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 						sldSource.SetData(Path.Combine(tempFolder, Path.GetFileName(arFilePath)), arEXEPath, iedType);
 						sclFile = gen.CreateSCLFile(cfuncarray, pfuncarray, @"HeaderID",
 							nso.Caption, iedType, "", "", nso.PCMObjectType.Name, false, false, sldSource, SCL_VERSION, 
-							GetSupportedSCLShemaVersion());
+							GetSupportedSCLSchemaVersion());
 					}
 					catch
 					{
 						new PCMToolMessage("SLD decoder failed in SCL file generation. Trying without decoder.", Category.Exception);
 						sclFile = gen.CreateSCLFile(cfuncarray, pfuncarray, @"HeaderID",
 							nso.Caption, iedType, "", "", nso.PCMObjectType.Name, false, false, SCL_VERSION, 
-							GetSupportedSCLShemaVersion());
+							GetSupportedSCLSchemaVersion());
 					}
 					sldSource = null;
 				}
@@ -710,14 +709,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 						sldSource.SetData(mimicStream);
 						sclFile = gen.CreateSCLFile(cfuncarray, pfuncarray, @"HeaderID",
 							nso.Caption, iedType, "", "", nso.PCMObjectType.Name, false, false, sldSource, SCL_VERSION, 
-							GetSupportedSCLShemaVersion());
+							GetSupportedSCLSchemaVersion());
 					}
 					catch
 					{
 						new PCMToolMessage("SLD decoder failed in SCL file generation. Trying without decoder.", Category.Exception);
 						sclFile = gen.CreateSCLFile(cfuncarray, pfuncarray, @"HeaderID",
 							nso.Caption, iedType, "", "", nso.PCMObjectType.Name, false, false, SCL_VERSION, 
-							GetSupportedSCLShemaVersion());
+							GetSupportedSCLSchemaVersion());
 					}
 					finally
 					{
@@ -728,7 +727,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 				}
 				else
 					sclFile = gen.CreateSCLFile(cfuncarray, pfuncarray, @"HeaderID", nso.Caption, iedType, "", "",
-						nso.PCMObjectType.Name, false, false, SCL_VERSION, GetSupportedSCLShemaVersion());
+						nso.PCMObjectType.Name, false, false, SCL_VERSION, GetSupportedSCLSchemaVersion());
 
 
 			}
@@ -749,15 +748,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 
 			try
 			{
-				checkConfigFile = Path.Combine(nso.Kernel.PCMDataLocation, "FIConPackImportedCID");
+				cidFolder = Path.Combine(nso.Kernel.PCMDataLocation, "FIConPackImportedCID");
 
-				if (!Directory.Exists(checkConfigFile))
-					Directory.CreateDirectory(checkConfigFile);
+				if (!Directory.Exists(cidFolder))
+					Directory.CreateDirectory(cidFolder);
 
 				// Named "<object type>_<protocol>.cid" with the protocol read again from the tree.
 				// For example, type "T1" with protocol "Spa" gives "T1_Spa.cid". ImportFile below
 				// builds the same path, so the two expressions must stay identical.
-				sclFile.Save(Path.Combine(checkConfigFile, nso.PCMObjectType.Name + "_" + GetProtocol(nso) + ".cid"));
+				sclFile.Save(Path.Combine(cidFolder, nso.PCMObjectType.Name + "_" + GetProtocol(nso) + ".cid"));
 			}
 			catch (Exception ex)
 			{
@@ -774,13 +773,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 			#endregion SCL generation
 
 			// import generated CID - common procedure for both AR and SCL files
-			ImportFile(nso, nso.Caption, Path.Combine(checkConfigFile, nso.PCMObjectType.Name + "_" + GetProtocol(nso) + ".cid"));
+			ImportFile(nso, nso.Caption, Path.Combine(cidFolder, nso.PCMObjectType.Name + "_" + GetProtocol(nso) + ".cid"));
 
 		}
 
 		private bool ImportFile(IPCMNavigatorStructureObject nso, string iedName, string sclFileName)
 		{
-			bool mimicDecoderFailRecovered = false;
+			bool importedWithOptions = false;
 			bool success = true;
 
 			if (iedName == "")
@@ -847,13 +846,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 					// caught at the outer catch. Control then falls back to the typed
 					// IPCMSCLHandler call. A failure inside ImportSCL itself returns false with no
 					// fallback.
-					System.Reflection.Assembly sclhandlerAssebly = System.Reflection.Assembly.LoadWithPartialName("DRAVEVIO.PCM.SCLHandlerCommon");
+					System.Reflection.Assembly sclHandlerAssembly = System.Reflection.Assembly.LoadWithPartialName("DRAVEVIO.PCM.SCLHandlerCommon");
 
-					Type typeImportType = sclhandlerAssebly.GetType("DRAVEVIO.PCM.SCLHandlerCommon.enumImportType");
+					Type typeImportType = sclHandlerAssembly.GetType("DRAVEVIO.PCM.SCLHandlerCommon.enumImportType");
 					Type typeImportHandling =
-						sclhandlerAssebly.GetType("DRAVEVIO.PCM.SCLHandlerCommon.enumObjectTypeHandling");
+						sclHandlerAssembly.GetType("DRAVEVIO.PCM.SCLHandlerCommon.enumObjectTypeHandling");
 					Type typeTechKey =
-						sclhandlerAssebly.GetType("DRAVEVIO.PCM.SCLHandlerCommon.enumTechKeyDesignation");
+						sclHandlerAssembly.GetType("DRAVEVIO.PCM.SCLHandlerCommon.enumTechKeyDesignation");
 
 					if (typeImportType.IsEnum)
 						enumImportType = typeImportType.GetField("Update").GetValue("Update");
@@ -866,7 +865,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 
 					// The argument order must match an SCLImportOptions constructor. Otherwise
 					// CreateInstance throws and the typed fallback is used.
-					newImportOptions = sclhandlerAssebly.CreateInstance(
+					newImportOptions = sclHandlerAssembly.CreateInstance(
 						"DRAVEVIO.PCM.SCLHandlerCommon.SCLImportOptions",	// class name
 						true, System.Reflection.BindingFlags.Default,
 						null,
@@ -911,14 +910,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
 						success = false;
 						return false;
 					}
-					mimicDecoderFailRecovered = true;
+					importedWithOptions = true;
 				}
 				catch
 				{
-					mimicDecoderFailRecovered = false;
+					importedWithOptions = false;
 				}
 
-				if (!mimicDecoderFailRecovered)
+				if (!importedWithOptions)
 				{
 					IPCMSCLHandler sclHandler =
 						(IPCMSCLHandler)nso.Kernel.GetToolDescriptorInstance("SCLHandler");
@@ -1322,13 +1321,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.RET
  
 			return fullFilePath;
 		}
-		private string GetSupportedSCLShemaVersion()
+		private string GetSupportedSCLSchemaVersion()
 		{
-			string version = "";
-			version = Path.GetDirectoryName(this.GetType().Assembly.Location);
+			string directory = "";
+			directory = Path.GetDirectoryName(this.GetType().Assembly.Location);
 
 			// special case whne running from PCM Frame directory
-			if (String.Compare(Directory.GetParent(version).Name, "PCMFrame", true) == 0)
+			if (String.Compare(Directory.GetParent(directory).Name, "PCMFrame", true) == 0)
 				return "2003";
 			else
 				return "2003";
