@@ -12,7 +12,7 @@ using Xunit;
 
 namespace RETTests
 {
-	/// <summary>Placement hooks, order-number coding, revision visibility and navigator verbs (jobs 2-5).</summary>
+	/// <summary>Placement hooks, order-number coding, revision visibility and navigator verbs.</summary>
 	public class CodingTests
 	{
 		static object Get(Host host, string name) { return host.Ied.Dso.GetPropertyValue(name); }

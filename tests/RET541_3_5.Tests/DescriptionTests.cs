@@ -13,7 +13,7 @@ using Xunit;
 
 namespace RETTests
 {
-	/// <summary>Parameter type data, parameter menus, language mappings and documents (jobs 10-13).</summary>
+	/// <summary>Parameter type data, parameter menus, language mappings and documents.</summary>
 	public class DescriptionTests
 	{
 		private readonly Host host = Host.Create("PCM600");

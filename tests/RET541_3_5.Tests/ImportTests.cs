@@ -15,7 +15,7 @@ using Xunit;
 
 namespace RETTests
 {
-	/// <summary>Import from files and from the wizard's block list, and export (jobs 6-8).</summary>
+	/// <summary>Import from files and from the wizard's block list, and export.</summary>
 	public class ImportTests
 	{
 		private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "RETImportTests", Guid.NewGuid().ToString("N"))).FullName;

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace RETTests
 {
-	/// <summary>Configuration wizard, communication, and the property-grid editors (jobs 9, 14, 15).</summary>
+	/// <summary>Configuration wizard, communication, and the property-grid editors.</summary>
 	public class WizardAndEditorTests
 	{
 		[Fact]
