@@ -174,7 +174,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 PCMVerb wizardVerb=new PCMVerb(resourceManager.GetString("wizardname"));
                 wizardVerb.Click+=new PCMVerbEventHandler(wizard_Click);
                 pcmVerbCollection.Add(wizardVerb);
-                if ((nso.StructureType==DataStructureType.ModelType))
+                if (nso.StructureType==DataStructureType.ModelType)
                 {
                     pcmVerbCollection.Remove(importVerb);
                 }
@@ -1013,12 +1013,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         private int getHardwareEnumIndex(string searchItem)
         {
             int index = -1;
-            int tmp = -1;
+            int number = -1;
             try
             {
-                tmp = int.Parse(searchItem);
-                if (Enum.IsDefined(typeof(HardwareNumberEnum), tmp - 229))
-                    index = tmp - 229;
+                number = int.Parse(searchItem);
+                if (Enum.IsDefined(typeof(HardwareNumberEnum), number - 229))
+                    index = number - 229;
             }
             catch { }
 
@@ -1952,7 +1952,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             string backupDocRoot = "Documents";
 
-            string s = "";
+            string userGuidePath = "";
 
             // Get the current path
             appRoot= System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
@@ -1975,14 +1975,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     // and that order is not guaranteed. The extension test ignores case; the name
                     // prefix test does not.
                     if (Path.GetFileName(f).StartsWith("FI_ConnPack_") && string.Compare(Path.GetExtension(f), ".pdf", true) == 0)
-                        s = f;
+                        userGuidePath = f;
                 }
-                if (s == "")
+                if (userGuidePath == "")
                 {
                     foreach (string f in Directory.GetFiles(backupDocRoot))
                     {
                         if (Path.GetFileName(f).StartsWith("FI_ConnPack_") && string.Compare(Path.GetExtension(f), ".pdf", true) == 0)
-                            s = f;
+                            userGuidePath = f;
                     }
 
                 }
@@ -1996,9 +1996,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 			}
 
 
-            if (File.Exists(s))
+            if (File.Exists(userGuidePath))
 			{
-                PCMDocumentVerb verb = new PCMDocumentVerb(resourceManager.GetString("userGuide"), s);
+                PCMDocumentVerb verb = new PCMDocumentVerb(resourceManager.GetString("userGuide"), userGuidePath);
 
 				coll.Add(verb);
 			}
